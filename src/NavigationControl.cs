@@ -464,7 +464,7 @@ public class NavigationControl : MonoBehaviour
 					{
 						// A slow hanger takes the ship out of play and restores its health; any
 						// other kind leaves it active but hidden so the action list keeps running.
-						if(HomeHangerControl.hangerType==HangerControl.HangerType.SlowHanger)
+						if(HomeHangerControl.hangerType==HangerControl.HangerType.FighterDock)
 						{
 							gameObject.SetActive(false);
 							gameObject.GetComponent<HealthControl>().RestoreHealthToMax(false);
