@@ -1,0 +1,49 @@
+// Starts the game afresh for a test: a new engine, its own saved-progress file and the example's
+// scenes, then drives it with the example host's commands.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+    public static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.txt");
+
+    public static void Fresh(string saved = null)
+    {
+        Engine.Reset();
+        Persist.LevelState = null;
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
+        File.Delete(PrefsPath);
+        if (saved != null) File.WriteAllText(PrefsPath, saved);
+        Scenes.Register();
+    }
+
+    // Loads a scene and runs its first frame.
+    public static void Start(int buildIndex, string saved = null)
+    {
+        Fresh(saved);
+        Engine.LoadScene(buildIndex);
+        Engine.Frame();
+    }
+
+    public static void Do(params string[] commands)
+    {
+        foreach (string command in commands) Host.Execute(command);
+    }
+
+    public static T Find<T>(string name)
+    {
+        return GameObject.Find(name).GetComponent<T>();
+    }
+
+    // A value as the saved-progress file holds it.
+    public static string Saved(string key)
+    {
+        foreach (string line in File.ReadAllLines(PrefsPath))
+            if (line.StartsWith(key + "\t")) return line.Substring(key.Length + 1);
+        return null;
+    }
+}
