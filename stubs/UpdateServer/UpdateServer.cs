@@ -12,6 +12,8 @@ using System.Threading;
 
 public static class UpdateServer
 {
+    public static int Requests;
+
     public static void Main(string[] args)
     {
         var listener = Start(int.Parse(args[0]), args[1]);
@@ -56,6 +58,7 @@ public static class UpdateServer
                 string v = "";
                 foreach (string pair in (target?.Query ?? "").TrimStart('?').Split('&'))
                     if (pair.StartsWith("v=")) v = Uri.UnescapeDataString(pair.Substring(2));
+                Interlocked.Increment(ref Requests);
                 Console.WriteLine("request " + (target?.AbsolutePath ?? "?") + " v=" + v);
                 string body = found ? version : "not found";
                 byte[] data = Encoding.ASCII.GetBytes(body);

@@ -1,0 +1,53 @@
+// The update check on the title map, against the replacement update server through http_proxy.
+using System;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class UpdateTests : IDisposable
+{
+    private TcpListener server;
+
+    private void Serve(string version)
+    {
+        server = UpdateServer.Start(0, version);
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("http_proxy", null);
+        server?.Stop();
+    }
+
+    private static string TitleMapText()
+    {
+        Play.Start(0);
+        Play.Do("key Space", "wait 1");
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        return Play.Find<Text>("UpdateText").text;
+    }
+
+    [Fact]
+    public void ANewerVersionIsShownAndAskedForOnceASession()
+    {
+        Serve("v1.07");
+        int before = UpdateServer.Requests;
+        Assert.Equal("An update to v1.07 is available!", TitleMapText());
+        Assert.Equal(before + 1, UpdateServer.Requests);
+
+        Play.Do("key Escape", "wait 1", "key Space", "wait 1");
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal("", Play.Find<Text>("UpdateText").text);
+        Assert.Equal(before + 1, UpdateServer.Requests);
+    }
+
+    [Fact]
+    public void TheSameVersionLeavesTheTextAsItWas()
+    {
+        Serve("v1.06");
+        Assert.Equal("", TitleMapText());
+    }
+}
