@@ -1,7 +1,9 @@
 // Starts the game afresh for a test: a new engine, its own saved-progress file and the example's
 // scenes, then drives it with the example host's commands.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +39,24 @@ public static class Play
     public static T Find<T>(string name)
     {
         return GameObject.Find(name).GetComponent<T>();
+    }
+
+    // The alerts that show under the UI now.
+    public static List<string> Messages()
+    {
+        var texts = new List<string>();
+        Transform ui = GameObject.Find("UI").transform;
+        for (int i = 0; i < ui.childCount; i++)
+        {
+            TextMesh mesh = ui.GetChild(i).GetComponent<TextMesh>();
+            if (mesh != null) texts.Add(mesh.text);
+        }
+        return texts;
+    }
+
+    public static PowerControl Node(string name)
+    {
+        return Find<PowerControl>(name);
     }
 
     // A value as the saved-progress file holds it.
