@@ -380,17 +380,6 @@ public static class Scenes
         GameObject debugText = Make("NodeTable", uiObject.transform);
         Add<test>(debugText).testtext = Add<Text>(debugText);
 
-        GameObject summaryObject = Make("LevelSummary");
-        LevelSummary summary = Add<LevelSummary>(summaryObject);
-        summary.levelChanger = changer;
-        summary.toptitle = Label("TopTitle", summaryObject.transform, "Level Summary");
-        summary.col1 = Label("Col1", summaryObject.transform);
-        summary.col2 = Label("Col2", summaryObject.transform);
-        summary.resumeButton = Make("ResumeButton", summaryObject.transform);
-        summary.rtmMButtonLabel = Label("RTMLabel", summaryObject.transform, "RETURN TO MAP");
-        summaryObject.SetActive(false);
-        changer.LevelSummaryCanvas = summaryObject;
-
         GameObject mouseObject = Make("Mouse", layer: 2);
         Mouse mouse = Add<Mouse>(mouseObject);
         Circle(mouseObject, 3.5f, true);
@@ -421,8 +410,20 @@ public static class Scenes
         mouse.SelRange = Line(Make("SelRange", selectorHolder.transform), 0);
         selectorHolder.SetActive(false);
         mouse.InfoPanel = infoPanel.transform;
-        mouse.LevelSummaryCanvas = summaryObject;
         mouse.Background = background.transform;
+
+        // Made after the Mouse, so its Update runs later: Esc on the open summary closes it.
+        GameObject summaryObject = Make("LevelSummary");
+        LevelSummary summary = Add<LevelSummary>(summaryObject);
+        summary.levelChanger = changer;
+        summary.toptitle = Label("TopTitle", summaryObject.transform, "Level Summary");
+        summary.col1 = Label("Col1", summaryObject.transform);
+        summary.col2 = Label("Col2", summaryObject.transform);
+        summary.resumeButton = Make("ResumeButton", summaryObject.transform);
+        summary.rtmMButtonLabel = Label("RTMLabel", summaryObject.transform, "RETURN TO MAP");
+        summaryObject.SetActive(false);
+        changer.LevelSummaryCanvas = summaryObject;
+        mouse.LevelSummaryCanvas = summaryObject;
 
         LevelControl control = Add<LevelControl>(Make("LevelControl"));
         control.MineralsRequired = 100;
