@@ -462,7 +462,7 @@ public class NavigationControl : MonoBehaviour
 					FlyToTransform();
 					if(Vector3.Distance(transform.position, CurTarget.position) < 0.2)
 					{
-						// A slow hanger takes the ship out of play and restores its health; any
+						// A fighter dock takes the ship out of play and restores its health; any
 						// other kind leaves it active but hidden so the action list keeps running.
 						if(HomeHangerControl.hangerType==HangerControl.HangerType.FighterDock)
 						{

@@ -61,24 +61,14 @@ public class ControlTests
         Play.Do("key M", "key Alpha2", "key C", "wait 0.5");
         Assert.Equal(100, Persist.Instance.Minerals);
         Assert.Null(GameObject.Find("LevelSummary"));
-        Assert.Equal(0, GameObject.Find("PoolEnemy Scout").ActiveCount());
+        Assert.Equal(0, Play.Pooled("Enemy Scout").Length);
 
         Play.Do("set Persist CheatingScumBag true", "key M", "key Alpha2");
         Assert.Equal(600, Persist.Instance.Minerals);
-        Assert.Equal(1, GameObject.Find("PoolEnemy Scout").ActiveCount());
+        Assert.Equal(1, Play.Pooled("Enemy Scout").Length);
         Play.Do("key C");
         Assert.True(Persist.Instance.levelJustCompleted);
         Assert.NotNull(GameObject.Find("LevelSummary"));
         Assert.Equal("210000", Play.Saved("LS"));
-    }
-}
-
-internal static class PoolCount
-{
-    // How many of a pool's objects are out.
-    public static int ActiveCount(this GameObject pool)
-    {
-        Transform t = pool.transform;
-        return Enumerable.Range(0, t.childCount).Count(i => t.GetChild(i).gameObject.activeSelf);
     }
 }

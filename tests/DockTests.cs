@@ -16,22 +16,17 @@ public class DockTests
         return dock;
     }
 
-    private static GameObject[] Active(string pool)
-    {
-        Transform t = GameObject.Find("Pool" + pool).transform;
-        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject).Where(g => g.activeSelf).ToArray();
-    }
 
     [Fact]
     public void ARepairDockDroneRepairsADamagedNodeToFull()
     {
         BuildDock("StartBuildRepairHanger", "Repair Dock1");
-        Assert.Equal(2, Active("Repair Drone").Length);
+        Assert.Equal(2, Play.Pooled("Repair Drone").Length);
         HealthControl gen = Play.Find<HealthControl>("PowerGen");
         gen.CurHealth = 5;
         for (int i = 0; i < 1000 && gen.CurHealth == 5; i++) Engine.Frame();
         Assert.Equal(7, gen.CurHealth);
-        Assert.NotEmpty(Active("Repair"));
+        Assert.NotEmpty(Play.Pooled("Repair"));
         Play.Do("wait 5");
         Assert.Equal(20, gen.CurHealth);
     }
@@ -42,15 +37,15 @@ public class DockTests
         PowerControl dock = BuildDock("StartBuildHanger", "Fighter Dock1");
         Play.Do("click 6 0.5");
         Assert.Equal("30/30\n3/3\n2", Play.Find<Text>("Values").text);
-        Assert.Empty(Active("HomeShip"));
+        Assert.Empty(Play.Pooled("HomeShip"));
 
         Persist.Instance.objectPooler.SpawnFromPool("Enemy Scout", new Vector3(9, 3, -1), Quaternion.identity);
-        for (int i = 0; i < 200 && Active("HomeShip").Length == 0; i++) Engine.Frame();
-        Assert.Single(Active("HomeShip"));
+        for (int i = 0; i < 200 && Play.Pooled("HomeShip").Length == 0; i++) Engine.Frame();
+        Assert.Single(Play.Pooled("HomeShip"));
         Assert.Equal(25, dock.Power);
 
         Play.Do("set \"Fighter Dock1\" LoadRate 0", "set \"Fighter Dock1\" Power 4", "wait 5");
-        Assert.Single(Active("HomeShip"));
+        Assert.Single(Play.Pooled("HomeShip"));
         Assert.Equal(4, dock.Power);
     }
 }

@@ -54,6 +54,13 @@ public static class Play
         return texts;
     }
 
+    // The objects of a pool that are out.
+    public static GameObject[] Pooled(string pool)
+    {
+        Transform t = GameObject.Find("Pool" + pool).transform;
+        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject).Where(g => g.activeSelf).ToArray();
+    }
+
     public static PowerControl Node(string name)
     {
         return Find<PowerControl>(name);

@@ -13,11 +13,6 @@ public class WaveTests
         return Play.Find<LevelControl>("LevelControl");
     }
 
-    private static GameObject[] Active(string pool)
-    {
-        Transform t = GameObject.Find("Pool" + pool).transform;
-        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject).Where(g => g.activeSelf).ToArray();
-    }
 
     [Fact]
     public void AWaveTriggeredByTimeWarpsInItsShipsWhichCloseOnANode()
@@ -28,11 +23,11 @@ public class WaveTests
         Assert.Equal(State.Spawning, level.Waves[0].waveState);
         Assert.Contains("ALERT: Enemy warp fields detected!", Play.Messages());
         Play.Do("wait 1");
-        GameObject[] scouts = Active("Enemy Scout");
+        GameObject[] scouts = Play.Pooled("Enemy Scout");
         Assert.Equal(3, scouts.Length);
         Assert.False(scouts[2].GetComponentInChildren<SpriteRenderer>().enabled);
         Assert.False(scouts[2].GetComponent<NavigationControl>().enabled);
-        Assert.NotEmpty(Active("WarpIn"));
+        Assert.NotEmpty(Play.Pooled("WarpIn"));
 
         float before = scouts.Min(s => Vector3.Distance(s.transform.position, Vector3.zero));
         Play.Do("wait 4");
@@ -66,8 +61,8 @@ public class WaveTests
         Assert.Equal(State.Complete, level.Waves[0].waveState);
         Play.Do("wait 5");
         Assert.Equal(State.Complete, level.Waves[1].waveState);
-        Assert.Equal(2, Active("Enemy Bomber").Length);
-        Assert.Equal(6, Active("Enemy Scout").Length);
+        Assert.Equal(2, Play.Pooled("Enemy Bomber").Length);
+        Assert.Equal(6, Play.Pooled("Enemy Scout").Length);
     }
 
     [Fact]
