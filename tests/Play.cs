@@ -15,11 +15,17 @@ public static class Play
 
     public static void Fresh(string saved = null)
     {
-        Engine.Reset();
-        Persist.LevelState = null;
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
         File.Delete(PrefsPath);
         if (saved != null) File.WriteAllText(PrefsPath, saved);
+        NewRun();
+    }
+
+    // A new run of the game, which keeps only the saved-progress file.
+    public static void NewRun()
+    {
+        Engine.Reset();
+        Persist.LevelState = null;
         Scenes.Register();
     }
 

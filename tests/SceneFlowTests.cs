@@ -78,7 +78,7 @@ public class SceneFlowTests
     {
         Play.Start(2);
         Persist.Instance.CompleteLevel();
-        Play.Fresh(Play.Saved("LS") == "210000" ? "LS\t210000\n" : "");
+        Play.NewRun();
         Engine.LoadScene(1);
         Engine.Frame();
         Assert.Equal(Completed, Play.Find<LevelCircle>("Ring1").RingState);
