@@ -143,14 +143,15 @@ namespace UnityEngine
         internal static void SendTriggers()
         {
             var all = Engine.Components<Collider2D>().Where(c => c.enabled).ToList();
+            bool[] listens = all.Select(Listens).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
             {
-                if (!Listens(all[i])) continue;
+                if (!listens[i]) continue;
                 for (int j = 0; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    if (a == b || (Listens(b) && j < i) || !(a.isTrigger || b.isTrigger) || !a.Overlaps(b)) continue;
+                    if (i == j || (listens[j] && j < i) || !(a.isTrigger || b.isTrigger) || !a.Overlaps(b)) continue;
                     now.Add((a, b));
                 }
             }
