@@ -8,7 +8,8 @@ public class DefenceTests
     private static WeaponControl PoweredWeapon(string build, string name)
     {
         Play.Start(2);
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse " + build, "click 6 0.5", "wait 12");
+        Play.BuildBesideNode(build);
+        Play.Do("wait 12");
         return Play.Find<WeaponControl>(name);
     }
 

@@ -10,7 +10,8 @@ public class DockTests
     {
         Play.Start(2);
         Persist.Instance.Minerals = 1000;
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse " + button, "click 6 0.5", "wait 25");
+        Play.BuildBesideNode(button);
+        Play.Do("wait 25");
         PowerControl dock = Play.Node(name);
         Assert.False(dock.IsBeingBuilt);
         return dock;

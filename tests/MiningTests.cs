@@ -7,7 +7,7 @@ public class MiningTests
     private static PowerControl BuildMine()
     {
         Play.Start(2);
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse StartBuildMine", "click 6 0.5");
+        Play.BuildBesideNode("StartBuildMine");
         return Play.Node("Mine1");
     }
 
@@ -37,7 +37,8 @@ public class MiningTests
         float[] ys = { 0.5f, 1.5f, -0.5f, 2.6f, -1.5f };
         for (int i = 0; i < ys.Length; i++)
             Object.Instantiate(rock, new Vector3(9.5f, ys[i], 0), Quaternion.identity).name = "Extra" + i;
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse StartBuildMine", "click 6 0.5", "wait 1");
+        Play.BuildBesideNode("StartBuildMine");
+        Play.Do("wait 1");
         MineControl mine = Play.Find<MineControl>("Mine1");
         Assert.Equal(6, mine.NumNear);
         Assert.Equal("Extra4", mine.AsteroidsNear[5].name);

@@ -42,6 +42,13 @@ public static class Play
         foreach (string command in commands) Host.Execute(command);
     }
 
+    // Builds a Node at 3,0, linked to the level's PowerGen, and the given structure beside it at
+    // 6,0.5, out of the PowerGen's reach, so that its power comes through the Node.
+    public static void BuildBesideNode(string startBuild)
+    {
+        Do("press Mouse StartBuildNode", "click 3 0", "press Mouse " + startBuild, "click 6 0.5");
+    }
+
     public static T Find<T>(string name)
     {
         return GameObject.Find(name).GetComponent<T>();

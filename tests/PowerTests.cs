@@ -10,7 +10,7 @@ public class PowerTests
     public void ALaserLinkedThroughANodeIsBuiltAndThenFillsWithPower()
     {
         Play.Start(2);
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse StartBuildLaser", "click 6 0.5");
+        Play.BuildBesideNode("StartBuildLaser");
         PowerControl laser = Play.Node("Laser1");
         Assert.True(laser.IsBeingBuilt);
         Play.Do("wait 8");
@@ -58,7 +58,8 @@ public class PowerTests
     {
         Play.Start(2);
         Persist.Instance.Minerals = 1000;
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse StartBuildPower", "click 6 0.5", "set PowerGen1 BuildPower 1000");
+        Play.BuildBesideNode("StartBuildPower");
+        Play.Do("set PowerGen1 BuildPower 1000");
         Play.Do("press Mouse StartBuildLaser", "click 8.5 2", "wait 8");
         Assert.Equal("PowerGen1", Play.Node("Laser2").Links[0].GetComponent<Link>().ToObj.name);
         Assert.Equal(0, Play.Node("Laser2").NumPathsFound);

@@ -9,7 +9,8 @@ public class SelectTests
     public void ASelectedLaserShowsItsValuesAndIsDestroyedWithItsLinks()
     {
         Play.Start(2);
-        Play.Do("press Mouse StartBuildNode", "click 3 0", "press Mouse StartBuildLaser", "click 6 0.5", "wait 10");
+        Play.BuildBesideNode("StartBuildLaser");
+        Play.Do("wait 10");
         Play.Do("click 6 0.5");
         Assert.Equal("Laser", Play.Find<Text>("Title").text);
         Assert.Equal("Power:\nSpeed:\nDamage:\nEnergy:", Play.Find<Text>("Labels").text);
