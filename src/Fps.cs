@@ -17,7 +17,7 @@ public class Fps : MonoBehaviour
             // "Pause".
             if (Time.timeScale == 1)
             {
-                yield return new WaitForSeconds(0.1f);
+                yield return new WaitForSecondsRealtime(0.1f);
                 // Frame rate from one frame's delta, so it jumps around. E.g. deltaTime 0.016
                 // gives about 63.
                 count = (1 / Time.deltaTime);
@@ -28,7 +28,7 @@ public class Fps : MonoBehaviour
                 label = "Pause";
             }
             // Together with the wait above, the label refreshes about every 0.6 s while running.
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSecondsRealtime(0.5f);
         }
     }
 

@@ -43,10 +43,11 @@ public class HealthControl : MonoBehaviour
     {
         if (HealthBar != null)
         {
-            // At full health the canvas is left as it is, so it is never hidden again here once
-            // shown.
+            // At full health the bar reads full; the canvas is left as it is, so it is never
+            // hidden again here once shown.
             if (CurHealth == MaxHealth)
             {
+                HealthBar.fillAmount = 1;
                 return;
             }
             else

@@ -366,9 +366,8 @@ public class Persist : MonoBehaviour
 
         TextMesh mesh = Alert.GetComponent<TextMesh>();
         mesh.text = msgtext;
-        // GetComponentInChildren also searches the root object, so this can return the same
-        // TextMesh as above when the root has one.
-        TextMesh outline = Alert.GetComponentInChildren<TextMesh>();
+        // The outline is the child's TextMesh.
+        TextMesh outline = Alert.transform.GetChild(0).GetComponent<TextMesh>();
         outline.text=msgtext;
 
 

@@ -30,6 +30,8 @@ public class DockTests
         Assert.NotEmpty(Play.Pooled("Repair"));
         Play.Do("wait 5");
         Assert.Equal(20, gen.CurHealth);
+        Play.Do("wait 0.1");
+        Assert.Equal(1, gen.GetComponentInChildren<Image>().fillAmount);
     }
 
     [Fact]
