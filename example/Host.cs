@@ -46,6 +46,7 @@ public static class Host
                 case "release": Key(w[1], false); break;
                 case "press": Press(w[1], w[2]); break;
                 case "set": Set(w[1], w[2], w[3]); break;
+                case "screen": Engine.SetScreen(int.Parse(w[1]), int.Parse(w[2])); break;
                 case "show": Console.Write(Show(w.Length > 1 ? w[1] : null)); break;
                 case "quit": return false;
                 default: Console.WriteLine("unknown command: " + w[0]); break;
@@ -157,6 +158,10 @@ public static class Host
         Vector3 p = t.position;
         sb.Append(new string(' ', depth * 2)).Append(t.name).Append($" ({p.x:0.00}, {p.y:0.00})");
         if (t.tag != "Untagged") sb.Append(" tag ").Append(t.tag);
+        Vector3 up = t.up;
+        float angle = (Mathf.Atan2(-up.x, up.y) * Mathf.Rad2Deg + 360) % 360;
+        if (angle > 0.05f && angle < 359.95f) sb.Append($" rotation {angle:0.0}");
+        if (!t.localScale.Equals(Vector3.one)) sb.Append($" scale ({t.localScale.x:0.00}, {t.localScale.y:0.00})");
         foreach (Component c in t.gameObject.GetComponents<Component>())
         {
             switch (c)

@@ -227,6 +227,7 @@ public static class Scenes
         w.ShootRange = go.GetComponent<NavigationControl>()?.ShootRange ?? go.GetComponent<PowerControl>().SelectorRadius;
         w.LaserLR = Line(Make("Beam", go.transform), 2, false);
         w.LaserAnim = Anim(go, false, ("laser", 0.3f, "TurnLaserOff"));
+        w.LaserAnim.states[0].switchesOff = w.LaserLR;
         return w;
     }
 

@@ -29,6 +29,9 @@ public class DefenceTests
         Assert.Equal(10, scout.CurHealth);
         Play.Do("wait 0.4");
         Assert.Equal(5, scout.CurHealth);
+        Assert.False(laser.LaserLR.enabled);
+        for (int i = 0; i < 100 && !laser.LaserLR.enabled; i++) Engine.Frame();
+        Assert.True(laser.LaserLR.enabled);
         Assert.True(scout.GetComponentInChildren<Canvas>().enabled);
         Assert.Equal(0.5f, scout.transform.Find("HealthCanvas").Find("HealthBar").GetComponent<Image>().fillAmount);
 
@@ -49,6 +52,9 @@ public class DefenceTests
         GameObject missile = GameObject.Find("PoolMissile").transform.GetChild(0).gameObject;
         for (int i = 0; i < 200 && !missile.activeSelf; i++) Engine.Frame();
         Assert.Equal(scout.transform, missile.GetComponent<Projectile>().CurTarget);
+        Engine.Frame();
+        Assert.True(Vector3.Distance(missile.transform.up, Vector3.up) > 0.1f);
+        Assert.True(Vector3.Distance(missile.transform.Find("HealthCanvas").up, Vector3.up) < 0.001f);
         for (int i = 0; i < 200 && missile.activeSelf; i++) Engine.Frame();
         Assert.Equal(2, scout.CurHealth);
         Assert.True(Vector3.Distance(missile.transform.position, scout.transform.position) < 0.8f);

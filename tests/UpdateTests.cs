@@ -48,6 +48,8 @@ public class UpdateTests : IDisposable
     public void TheSameVersionLeavesTheTextAsItWas()
     {
         Serve("v1.06");
+        int before = UpdateServer.Requests;
         Assert.Equal("", TitleMapText());
+        Assert.Equal(before + 1, UpdateServer.Requests);
     }
 }

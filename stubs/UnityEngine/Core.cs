@@ -106,8 +106,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
+        // The host sets the size with Engine.SetScreen.
+        public static int width { get; internal set; } = 1920;
+        public static int height { get; internal set; } = 1080;
     }
 
     public static class Cursor

@@ -120,6 +120,9 @@ namespace UnityEngine
             public string name;
             public float length;
             public string eventMethod;
+            // A renderer that the clip switches off at its end, as a clip's curve on its
+            // enabled flag does.
+            public Renderer switchesOff;
         }
 
         public List<State> states = new List<State>();
@@ -178,6 +181,7 @@ namespace UnityEngine
             stateTime += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
             if (stateTime < states[current].length) return;
             finished = true;
+            if (states[current].switchesOff != null) states[current].switchesOff.enabled = false;
             string method = states[current].eventMethod;
             if (!string.IsNullOrEmpty(method))
                 foreach (MonoBehaviour mb in gameObject.components.OfType<MonoBehaviour>().ToList())
