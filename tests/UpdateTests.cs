@@ -22,34 +22,33 @@ public class UpdateTests : IDisposable
         server?.Stop();
     }
 
-    private static string TitleMapText()
+    // The title map's update text, after the server at that version was asked once.
+    private string TitleMapText(string version)
     {
+        Serve(version);
+        int before = UpdateServer.Requests;
         Play.Start(0);
         Play.Do("key Space", "wait 1");
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(before + 1, UpdateServer.Requests);
         return Play.Find<Text>("UpdateText").text;
     }
 
     [Fact]
     public void ANewerVersionIsShownAndAskedForOnceASession()
     {
-        Serve("v1.07");
-        int before = UpdateServer.Requests;
-        Assert.Equal("An update to v1.07 is available!", TitleMapText());
-        Assert.Equal(before + 1, UpdateServer.Requests);
+        Assert.Equal("An update to v1.07 is available!", TitleMapText("v1.07"));
+        int asked = UpdateServer.Requests;
 
         Play.Do("key Escape", "wait 1", "key Space", "wait 1");
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal("", Play.Find<Text>("UpdateText").text);
-        Assert.Equal(before + 1, UpdateServer.Requests);
+        Assert.Equal(asked, UpdateServer.Requests);
     }
 
     [Fact]
     public void TheSameVersionLeavesTheTextAsItWas()
     {
-        Serve("v1.06");
-        int before = UpdateServer.Requests;
-        Assert.Equal("", TitleMapText());
-        Assert.Equal(before + 1, UpdateServer.Requests);
+        Assert.Equal("", TitleMapText("v1.06"));
     }
 }
