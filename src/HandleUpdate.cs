@@ -34,9 +34,8 @@ public class HandleUpdate : MonoBehaviour
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            // Only network errors are filtered here; an HTTP error reply falls through and its
-            // body is treated as a version.
-            if (webRequest.isNetworkError)
+            // A network error or an HTTP error reply is logged; only a good reply is a version.
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log(uri + ":Error: " + webRequest.error);
             }

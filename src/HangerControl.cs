@@ -57,8 +57,8 @@ public class HangerControl : MonoBehaviour
             DockedShips[i].SetActive((hangerType == HangerType.FighterDock) ? false : true);
 
         }
-        // The list of repairable nodes is built only once here, so nodes built later in range are
-        // never added.
+        // The list of repairable nodes is built here and again each Update, so nodes built later
+        // in range are added.
         if (hangerType == HangerType.RepairDock)
         {
             CalcRepairTargetsInVisionRange();
@@ -88,6 +88,7 @@ public class HangerControl : MonoBehaviour
             }
             else // repair dock
             {
+                CalcRepairTargetsInVisionRange();
                 CalcRepairsNeeded();
 
             }
@@ -234,13 +235,13 @@ public class HangerControl : MonoBehaviour
             // With too little power the timer stays at 0 and a launch is tried again every frame.
             if (EnoughEnergy())
             {
-                // Power is spent and the target cleared even if LaunchShip finds no free bay.
+                // Power is spent only when LaunchShip finds a docked ship; the target is cleared
+                // either way.
                 LaunchTime = LaunchCD; // reset CD
-                if (PowerComponent != null)
+                if (LaunchShip() && PowerComponent != null)
                 {
                     PowerComponent.UsePower(ShipLaunchCost);
                 }
-                LaunchShip();
                 CurTarget = null;
             }
         }

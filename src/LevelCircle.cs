@@ -82,8 +82,8 @@ public class LevelCircle : MonoBehaviour
             SetState();
             Persist.Instance.SaveLevelStates();
         }
-        // Not behind the cheat flag: any 0 press resets progress to only level 1 and saves.
-        if (Input.GetKeyUp(KeyCode.Alpha0))
+        // With the cheat flag, a 0 press resets progress to only level 1 and saves.
+        if (Persist.Instance.CheatingScumBag && Input.GetKeyUp(KeyCode.Alpha0))
         {
             for (int i = 1; i < 6; i++)
             {

@@ -134,7 +134,8 @@ public class Mouse : MonoBehaviour
             }
         }
 
-        if (Input.GetMouseButtonUp(0))
+        // A click on a UI element, such as the destroy button, keeps the selection.
+        if (Input.GetMouseButtonUp(0) && !EventSystem.current.IsPointerOverGameObject())
         {
             // This is the mouse point in world space. A zero-direction raycast only finds
             // colliders under that point.
@@ -435,9 +436,8 @@ public class Mouse : MonoBehaviour
         // build state is cleared, just as CancelBuild does.
         if (Input.GetKey(KeyCode.LeftShift))
         {
-            // This runs again inside the current click frame, so GetMouseButtonUp(0) is still true
-            // and another placement can start at once if minerals and space allow.
-            StartBuildProcess(pos);
+            // Only the link preview is refreshed; the next placement waits for the next click.
+            HighlightPossibleLinks();
         }else
         {
             this.Building = null;

@@ -22,6 +22,8 @@ public class ObjectPooler : MonoBehaviour
 
     public List<Pool> pools;
     public Dictionary<string, Queue<PoolGameObject>> poolDictionary;
+    // The delayed hide still pending for each object, stopped when the object is spawned again.
+    private Dictionary<GameObject, Coroutine> despawns = new Dictionary<GameObject, Coroutine>();
 
     void Start()
     {
@@ -66,6 +68,11 @@ public class ObjectPooler : MonoBehaviour
         // spawning more than size objects reuses ones still in use.
         PoolGameObject poolobj = poolDictionary[tag].Dequeue();
         GameObject objectToSpawn = poolobj.gameObject;
+        Coroutine pending;
+        if(despawns.TryGetValue(objectToSpawn, out pending))
+        {
+            StopCoroutine(pending);
+        }
 
         // Turning a live object off before moving it makes the later SetActive(true) run its
         // OnEnable again.
@@ -96,14 +103,14 @@ public class ObjectPooler : MonoBehaviour
     }
 
     /// <summary>
-    /// A lifetime of 0 or less hides the object at once. The delayed hide still fires if the object
-    /// was respawned in the meantime, hiding its new use.
+    /// A lifetime of 0 or less hides the object at once. The delayed hide is dropped if the object
+    /// is respawned in the meantime, so its new use stays.
     /// </summary>
     public void Despawn(GameObject gameObject, float lifetime=0.0f)
     {
         if(lifetime>0.0f)
         {
-            StartCoroutine(DespawnAfterTime(gameObject,lifetime));
+            despawns[gameObject] = StartCoroutine(DespawnAfterTime(gameObject,lifetime));
         }
         else
         {

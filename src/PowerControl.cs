@@ -239,7 +239,9 @@ public class PowerControl: MonoBehaviour
         cc = 0;
         MinPath = 99;
         // The search runs as a coroutine over several frames, so FoundPaths fills in gradually
-        // while LoadPower already reads it.
+        // while LoadPower already reads it. An earlier search still running is stopped first, so
+        // it adds nothing to the new lists.
+        StopAllCoroutines();
         StartCoroutine(RecursePath(currentGameObject, new List<GameObject>(), 0));
         RecalcPath = false;
     }
@@ -417,7 +419,9 @@ public class PowerControl: MonoBehaviour
     {
         Debug.Log("highlight path:" + PathToShow);
 
-        if (PrvPathToShow > 0)
+        // A path number past the current lists (none found yet, or fewer after a new search) is
+        // skipped.
+        if (PrvPathToShow > 0 && PrvPathToShow <= LinkPaths.Count)
         {
             foreach (GameObject link in LinkPaths[PrvPathToShow - 1])             
             {
@@ -427,7 +431,7 @@ public class PowerControl: MonoBehaviour
 
         }
 
-        if (PathToShow > 0)
+        if (PathToShow > 0 && PathToShow <= LinkPaths.Count)
             foreach (GameObject link in LinkPaths[PathToShow - 1] )
             {
                 link.GetComponent<Link>().Highlight();
@@ -466,10 +470,11 @@ public class PowerControl: MonoBehaviour
                         {
 
 
-                            int i = j;
-                            if (i <= LinkPaths.Count)
+                            // LinkPaths keeps each path's links at the path's own index.
+                            int i = FoundPaths.IndexOf(Path);
+                            if (i < LinkPaths.Count)
                             {
-                                List<GameObject> LinksOnPath = LinkPaths[j];
+                                List<GameObject> LinksOnPath = LinkPaths[i];
 
 
 

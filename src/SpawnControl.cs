@@ -52,6 +52,7 @@ public class SpawnControl : MonoBehaviour
             sr.enabled = true;
             nav.enabled = true;
             Persist.Instance.objectPooler.Despawn(Warp.gameObject, 0f);
+            ps = null;
         }
     }
 }

@@ -120,7 +120,7 @@ public class WeaponControl : MonoBehaviour
         else
         {
             // Cached per target. It is cleared along with CurrentTarget when the target leaves
-            // range or energy runs short.
+            // range or energy runs short, and when a new target is picked.
             if (TargetCollider == null)
                 TargetCollider = CurrentTarget.GetComponent<CircleCollider2D>();
 
@@ -259,6 +259,7 @@ public class WeaponControl : MonoBehaviour
         if (resultcount > 0)
         {
             CurrentTarget = results[0].transform;
+            TargetCollider = null;
         }
     }
 }

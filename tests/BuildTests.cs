@@ -70,7 +70,9 @@ public class BuildTests
     public void LeftShiftKeepsTheBuildArmed()
     {
         Play.Start(2);
-        Play.Do("press Mouse StartBuildNode", "hold LeftShift", "click 3 0", "release LeftShift", "click -3 0", "click 0 3");
+        Play.Do("press Mouse StartBuildNode", "hold LeftShift", "click 3 0");
+        Assert.DoesNotContain("There's something in the way!", Play.Messages());
+        Play.Do("release LeftShift", "click -3 0", "click 0 3");
         Assert.NotNull(GameObject.Find("Node0"));
         Assert.NotNull(GameObject.Find("Node1"));
         Assert.Null(GameObject.Find("Node2"));

@@ -42,6 +42,28 @@ public class DefenceTests
         Assert.Equal(10, Persist.Instance.score);
         Assert.Contains("laser", Engine.Sounds);
         Assert.Contains("explosion", Engine.Sounds);
+
+        // The next target is checked against its own collider, so the first shot waits no extra
+        // cooldown.
+        HealthControl next = Spawn("Enemy Scout", 8, 2);
+        for (int i = 0; i < 60 && !laser.LaserLR.enabled; i++) Engine.Frame();
+        Assert.True(laser.LaserLR.enabled);
+        Assert.Equal(next.transform, laser.CurrentTarget);
+    }
+
+    [Fact]
+    public void ADelayedDespawnLeavesThePooledObjectsNextUseAlone()
+    {
+        Play.Start(2);
+        ObjectPooler pooler = Persist.Instance.objectPooler;
+        GameObject first = pooler.SpawnFromPool("Explosion", Vector3.zero, Quaternion.identity);
+        pooler.Despawn(first, 1f);
+        Play.Do("wait 0.5");
+        for (int i = 0; i < 20; i++) pooler.Despawn(pooler.SpawnFromPool("Explosion", Vector3.zero, Quaternion.identity), 1f);
+        Play.Do("wait 0.6");
+        Assert.True(first.activeSelf);
+        Play.Do("wait 0.5");
+        Assert.False(first.activeSelf);
     }
 
     [Fact]

@@ -32,6 +32,13 @@ public class DockTests
         Assert.Equal(20, gen.CurHealth);
         Play.Do("wait 0.1");
         Assert.Equal(1, gen.GetComponentInChildren<Image>().fillAmount);
+
+        // A node built after the dock is repaired too.
+        Play.Do("press Mouse StartBuildNode", "click 3 -3", "wait 5");
+        HealthControl node = Play.Find<HealthControl>("Node2");
+        node.CurHealth = 5;
+        Play.Do("wait 10");
+        Assert.Equal(20, node.CurHealth);
     }
 
     [Fact]
@@ -50,5 +57,12 @@ public class DockTests
         Play.Do("set \"Fighter Dock1\" LoadRate 0", "set \"Fighter Dock1\" Power 4", "wait 5");
         Assert.Single(Play.Pooled("HomeShip"));
         Assert.Equal(4, dock.Power);
+
+        // Once every bay is empty, no power is spent on launches.
+        Play.Do("set \"Enemy Scout_0\" CurHealth 1000", "set \"Enemy Scout_0\" ShotDamage 0", "set \"Fighter Dock1\" Power 30", "wait 8");
+        Assert.Equal(3, Play.Pooled("HomeShip").Length);
+        Assert.Equal(20, dock.Power);
+        Play.Do("wait 4");
+        Assert.Equal(20, dock.Power);
     }
 }

@@ -33,6 +33,8 @@ public class PowerTests
         Assert.Equal(Color.green, Play.Node("Node0").Links[1].GetComponent<Link>().Line.startColor);
         Play.Do("set Laser1 PathToShow 0", "wait 0.1");
         Assert.Equal(Color.white, Play.Node("Node0").Links[1].GetComponent<Link>().Line.startColor);
+        Play.Do("set Node0 PathAutoShow true", "wait 1.1");
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

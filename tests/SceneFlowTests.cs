@@ -43,11 +43,13 @@ public class SceneFlowTests
     }
 
     [Fact]
-    public void KeyZeroResetsProgressToLevelOne()
+    public void KeyZeroResetsProgressToLevelOneOnlyWithTheFlag()
     {
         Play.Start(1, "LS\t222100\n");
         Assert.True(GameObject.Find("hideRD").activeSelf);
         Play.Do("key Alpha0", "wait 1");
+        Assert.Equal("222100", Play.Saved("LS"));
+        Play.Do("set Persist CheatingScumBag true", "key Alpha0", "wait 1");
         Assert.Equal("100000", Play.Saved("LS"));
         Assert.Equal(1, Scene);
         Assert.Equal(new Color(0.3f, 0.3f, 0.3f), Play.Find<SpriteRenderer>("Ring2").color);

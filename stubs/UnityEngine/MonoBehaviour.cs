@@ -28,6 +28,17 @@ namespace UnityEngine
             return co;
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.Done = true;
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine co in Engine.Coroutines)
+                if (co.Owner == this) co.Done = true;
+        }
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.Invokes.Add(new Engine.Invoke { Owner = this, Method = methodName, Next = Time.time + time, Rate = repeatRate });

@@ -97,6 +97,7 @@ namespace UnityEngine.Networking
         private readonly string url;
 
         public bool isNetworkError { get; private set; }
+        public bool isHttpError { get; private set; }
         public string error { get; private set; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
@@ -122,6 +123,9 @@ namespace UnityEngine.Networking
                 {
                     HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult();
                     downloadHandler.text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                    // As Unity does, a status of 400 or more is an HTTP error.
+                    isHttpError = (int)response.StatusCode >= 400;
+                    if (isHttpError) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
                 catch (Exception ex) when (ex is HttpRequestException || ex is System.Threading.Tasks.TaskCanceledException)
                 {
