@@ -235,14 +235,13 @@ public class PowerControl: MonoBehaviour
         FoundPaths = new List<List<GameObject>>();
         LinkPaths = new List<List<GameObject>>();
 
-        GameObject currentGameObject = this.gameObject;
         cc = 0;
         MinPath = 99;
         // The search runs as a coroutine over several frames, so FoundPaths fills in gradually
         // while LoadPower already reads it. An earlier search still running is stopped first, so
         // it adds nothing to the new lists.
         StopAllCoroutines();
-        StartCoroutine(RecursePath(currentGameObject, new List<GameObject>(), 0));
+        StartCoroutine(RecursePath(gameObject, new List<GameObject>(), 0));
         RecalcPath = false;
     }
 
@@ -267,13 +266,7 @@ public class PowerControl: MonoBehaviour
             previousGameObject = linkedGameObject;
         }
 
-        List<GameObject> LinksForPath2 = new List<GameObject>();
-
-        foreach (GameObject link in LinksForPath)
-            LinksForPath2.Add(link);
-
-
-        LinkPaths.Add(LinksForPath2);
+        LinkPaths.Add(LinksForPath);
     }
 
     GameObject ListLinksOnGO(GameObject gobj, GameObject gobjt)
@@ -288,8 +281,7 @@ public class PowerControl: MonoBehaviour
             {
                 GameObject l1 = g.GetComponent<Link>().FromObj;
                 GameObject l2 = g.GetComponent<Link>().ToObj;
-                bool l3 = false;
-                l3 = DoNamesMatch(l1, gobj) && DoNamesMatch(l2, gobjt);
+                bool l3 = DoNamesMatch(l1, gobj) && DoNamesMatch(l2, gobjt);
 
                 // A link has no direction, so it matches either way round.
                 if (!l3) l3 = DoNamesMatch(l1, gobjt) && DoNamesMatch(l2, gobj); // the link does not show the link dir.. both ways same link 
@@ -533,11 +525,11 @@ public class PowerControl: MonoBehaviour
             if (IsBeingBuilt)
             {
                 // While being built the bar shows progress toward BuildPower rather than MaxPower.
-                EnergyBar.fillAmount = ((float)Power / (float)BuildPower);
+                EnergyBar.fillAmount = Power / BuildPower;
                 return;
             }
 
-            EnergyBar.fillAmount = ((float)Power / (float)MaxPower);
+            EnergyBar.fillAmount = Power / MaxPower;
 
             SetSpriteAccordingToPower();
         }
