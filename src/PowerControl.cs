@@ -63,7 +63,7 @@ public class PowerControl: MonoBehaviour
     public GameObject[] Links;
     int MinPath = 99;
     public TextMesh Text;
-    int cc;
+    int RecurseCalls;
 
     private Image EnergyBar;    // white part that grows up and has color code
 
@@ -235,7 +235,7 @@ public class PowerControl: MonoBehaviour
         FoundPaths = new List<List<GameObject>>();
         LinkPaths = new List<List<GameObject>>();
 
-        cc = 0;
+        RecurseCalls = 0;
         MinPath = 99;
         // The search runs as a coroutine over several frames, so FoundPaths fills in gradually
         // while LoadPower already reads it. An earlier search still running is stopped first, so
@@ -258,7 +258,7 @@ public class PowerControl: MonoBehaviour
             {
                 // Each neighbouring pair in the path gives one link, so a path of n objects has n
                 // - 1 links, kept at the same index in LinkPaths as the path in FoundPaths.
-                GameObject link = ListLinksOnGO(previousGameObject, linkedGameObject);
+                GameObject link = FindLinkBetween(previousGameObject, linkedGameObject);
                 LinksForPath.Add(link);
 
             }
@@ -269,7 +269,7 @@ public class PowerControl: MonoBehaviour
         LinkPaths.Add(LinksForPath);
     }
 
-    GameObject ListLinksOnGO(GameObject gobj, GameObject gobjt)
+    GameObject FindLinkBetween(GameObject gobj, GameObject gobjt)
     {
 
         // need to find a link that has these two names as FromObj and ToObj
@@ -279,15 +279,15 @@ public class PowerControl: MonoBehaviour
         {
             if (g != null)
             {
-                GameObject l1 = g.GetComponent<Link>().FromObj;
-                GameObject l2 = g.GetComponent<Link>().ToObj;
-                bool l3 = DoNamesMatch(l1, gobj) && DoNamesMatch(l2, gobjt);
+                GameObject linkFrom = g.GetComponent<Link>().FromObj;
+                GameObject linkTo = g.GetComponent<Link>().ToObj;
+                bool matches = DoNamesMatch(linkFrom, gobj) && DoNamesMatch(linkTo, gobjt);
 
                 // A link has no direction, so it matches either way round.
-                if (!l3) l3 = DoNamesMatch(l1, gobjt) && DoNamesMatch(l2, gobj); // the link does not show the link dir.. both ways same link 
-                                                                                 // so if reversed still get it
+                if (!matches) matches = DoNamesMatch(linkFrom, gobjt) && DoNamesMatch(linkTo, gobj); // the link does not show the link dir.. both ways same link 
+                                                                                                     // so if reversed still get it
 
-                if (l3) return g;
+                if (matches) return g;
             }
         }
 
@@ -308,7 +308,7 @@ public class PowerControl: MonoBehaviour
     IEnumerator RecursePath(GameObject g, List<GameObject> GOpath, int depth)
     {
         GOpath.Add(g);
-        cc++;
+        RecurseCalls++;
 
         PowerControl pc = g.GetComponent<PowerControl>();
 
@@ -331,13 +331,13 @@ public class PowerControl: MonoBehaviour
                         {
                             GOpath.Add(directobj);
 
-                            List<GameObject> tmpList2 = new List<GameObject>();
+                            List<GameObject> foundPath = new List<GameObject>();
                             foreach (GameObject go in GOpath)
-                                tmpList2.Add(go);
+                                foundPath.Add(go);
 
-                            FoundPaths.Add(tmpList2);
+                            FoundPaths.Add(foundPath);
 
-                            AddLinksForPath(tmpList2);
+                            AddLinksForPath(foundPath);
 
                             // MinPath keeps the smallest depth at which a generator was reached,
                             // which limits how deep the other branches search.
