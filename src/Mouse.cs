@@ -343,18 +343,17 @@ public class Mouse : MonoBehaviour
 
     private void BuildIt(Vector3 pos, Collider2D[] colliders)
     {
-        // The local Building is the construction effect, and this.Building is the prefab being
-        // placed. Both names read NextNodeNumber before it is incremented, so the effect and the
-        // node end up with the same number.
-        Transform Building = Instantiate(ConstructionBuilding, new Vector3(0, 0, -1.2f), Quaternion.identity);//just an eye candy
-        Building.name = "_" + this.Building.name + Persist.Instance.NextNodeNumber.ToString();
+        // The construction effect and the node both read NextNodeNumber before it is incremented,
+        // so they end up with the same number.
+        Transform Construction = Instantiate(ConstructionBuilding, new Vector3(0, 0, -1.2f), Quaternion.identity);//just an eye candy
+        Construction.name = "_" + Building.name + Persist.Instance.NextNodeNumber.ToString();
 
         //Construct Actual Node
         pos.z = -1f;
-        Transform NewObj = Instantiate(this.Building, pos, Quaternion.identity);
+        Transform NewObj = Instantiate(Building, pos, Quaternion.identity);
         // The post-increment gives every built node a unique name suffix. DestroyTarget compares
         // link ends by name, so names must stay unique.
-        NewObj.name = this.Building.name + Persist.Instance.NextNodeNumber++.ToString();
+        NewObj.name = Building.name + Persist.Instance.NextNodeNumber++.ToString();
 
         PowerControl pcscript = NewObj.GetComponent<PowerControl>();
         pcscript.SetSpriteAccordingToPower();
@@ -364,8 +363,8 @@ public class Mouse : MonoBehaviour
         {
             pcscript.BuildPower = 0;
         }
-        pcscript.BuildPrefab = Building.transform;
-        Building.SetParent(NewObj, false);
+        pcscript.BuildPrefab = Construction;
+        Construction.SetParent(NewObj, false);
 
         Persist.Instance.AddGameNode(NewObj);
         //Build Child Links;
@@ -382,7 +381,7 @@ public class Mouse : MonoBehaviour
                     // Nodes link to anything, power generators link to anything except other power
                     // generators, and every other building links only to nodes or power
                     // generators. This must match the preview rules in HighlightPossibleLinks.
-                    switch (this.Building.tag)
+                    switch (Building.tag)
                     {
                         case "Node":
                             addit = true;
@@ -419,7 +418,7 @@ public class Mouse : MonoBehaviour
                             // back. Both ends must hold the link so DestroyTarget can remove it
                             // from either side.
                             c.GetComponent<PowerControl>().Links = tmpc.ToArray();//also add it to the far game object;
-                            if (olinks.Count >= this.Building.GetComponent<PowerControl>().MaxLinks)
+                            if (olinks.Count >= Building.GetComponent<PowerControl>().MaxLinks)
                             {
                                 break;
                             }
@@ -440,7 +439,7 @@ public class Mouse : MonoBehaviour
             HighlightPossibleLinks();
         }else
         {
-            this.Building = null;
+            Building = null;
             BuildObject.sprite = null;
             LineDrawer.positionCount = 0;
             for (int i = 0; i < 6; i++)
@@ -569,10 +568,10 @@ private void DrawCircle(LineRenderer LR, float radius)
                 return -1;
             }
 
-            Vector3 vComponent = (transform.position - a.transform.position);
-            float avec_speed = vComponent.sqrMagnitude;
+            Vector3 toA = (transform.position - a.transform.position);
+            float sqrDistA = toA.sqrMagnitude;
 
-            return avec_speed.CompareTo((transform.position - b.transform.position).sqrMagnitude);
+            return sqrDistA.CompareTo((transform.position - b.transform.position).sqrMagnitude);
         }
     }
 
