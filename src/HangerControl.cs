@@ -183,7 +183,7 @@ public class HangerControl : MonoBehaviour
                 {
                     // Each entry may be null if the hit object has no HealthControl;
                     // CalcRepairsNeeded skips nulls.
-                    RepairableNodesInVisionRange.Add(hits[i].transform.transform.GetComponent<HealthControl>());
+                    RepairableNodesInVisionRange.Add(hits[i].transform.GetComponent<HealthControl>());
                 }
             }
             else

@@ -167,10 +167,10 @@ public class NavigationControl : MonoBehaviour
 		{
 			// Zeroing x and y of the quaternion without renormalising is what keeps the sprite
 			// turning in the plane; the rotation setter normalises it again.
-			var angle = MySprite.transform.rotation;
-			angle.x = 0;
-			angle.y = 0;
-			MySprite.rotation = angle;
+			var rotation = MySprite.rotation;
+			rotation.x = 0;
+			rotation.y = 0;
+			MySprite.rotation = rotation;
 		}
 	}
 
@@ -553,10 +553,10 @@ public class NavigationControl : MonoBehaviour
 					// second.
 					Angle += CurSpeed * 0.25f * Time.deltaTime;
 					//calc the targetdest
-					Vector3 init = new Vector3(Mathf.Sin(Angle), Mathf.Cos(Angle), 0.0f)*ShootRange.radius;
+					Vector3 orbitOffset = new Vector3(Mathf.Sin(Angle), Mathf.Cos(Angle), 0.0f)*ShootRange.radius;
 					// move towards target
 					float step = CurSpeed * Time.deltaTime;
-					transform.position = Vector3.MoveTowards(transform.position, CurTarget.position + init, step);
+					transform.position = Vector3.MoveTowards(transform.position, CurTarget.position + orbitOffset, step);
 		
 					if(!Unidirectional)
 					{
@@ -578,7 +578,7 @@ public class NavigationControl : MonoBehaviour
 						else
 						{
 							// rotate towards target destination
-							MySprite.up = (CurTarget.position + init) - transform.position;
+							MySprite.up = (CurTarget.position + orbitOffset) - transform.position;
 						}
 					}
 

@@ -362,7 +362,7 @@ public class Persist : MonoBehaviour
             PlayWav(AlertAudioClip);
         }
 
-        GameObject Alert = Instantiate(MessageObject.gameObject, UI) as GameObject;
+        GameObject Alert = Instantiate(MessageObject.gameObject, UI);
 
         TextMesh mesh = Alert.GetComponent<TextMesh>();
         mesh.text = msgtext;

@@ -127,12 +127,12 @@ public class WeaponControl : MonoBehaviour
             NextShot = ShootCD;
             if (ShootRange.IsTouching(TargetCollider) && EnoughEnergy())
             {
-                Transform ProjPA = Persist.Instance.objectPooler.SpawnFromPool(ProjectilePrefab.name, transform.position, Quaternion.identity).transform;
+                Transform projectile = Persist.Instance.objectPooler.SpawnFromPool(ProjectilePrefab.name, transform.position, Quaternion.identity).transform;
                 // The pooled missile is scheduled to despawn after 8 seconds whether or not it
                 // hits.
-                Persist.Instance.objectPooler.Despawn(ProjPA.gameObject,8f);
+                Persist.Instance.objectPooler.Despawn(projectile.gameObject,8f);
 
-                ProjPA.GetComponent<Projectile>().SetTarget(CurrentTarget);
+                projectile.GetComponent<Projectile>().SetTarget(CurrentTarget);
                 if (WeaponSound != null)
                     Persist.Instance.PlayWav(WeaponSound);
 
