@@ -56,7 +56,7 @@ public class Link : MonoBehaviour
             // Midpoint of the two ends, for example x of 2 and 8 gives (8 - 2) / 2 + 2 = 5.
             float x = (Mathf.Max(FromObj.transform.position.x, ToObj.transform.position.x) - Mathf.Min(FromObj.transform.position.x, ToObj.transform.position.x)) / 2 + Mathf.Min(FromObj.transform.position.x, ToObj.transform.position.x);
             float y = (Mathf.Max(FromObj.transform.position.y, ToObj.transform.position.y) - Mathf.Min(FromObj.transform.position.y, ToObj.transform.position.y)) / 2 + Mathf.Min(FromObj.transform.position.y, ToObj.transform.position.y);
-            obj.transform.position = new Vector3(x, y, -2);
+            obj.position = new Vector3(x, y, -2);
 
             anim = GetComponent<Animator>();
         }
